@@ -8,7 +8,7 @@ namespace SimpleFileBrowser
 {
     public static class FileBrowser
     {
-        public enum PickMode { Files, Folders, FilesAndFolders }
+        public enum PickMode { Files }
 
         public class Filter
         {

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine), which can't run here: only the members that the game's
-// scripts and the console player in example/ call. It draws nothing; the player prints the screen.
+// Stand-in for the Unity engine (UnityEngine, UnityEngine.Events, UnityEngine.SceneManagement), which
+// can't run here: only the members that the game's scripts and the console player in example/ call.
+// It draws nothing; the player prints the screen.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -349,9 +350,9 @@ namespace UnityEngine
 
     public enum TextureFormat { RGBA32 }
 
-    public enum FilterMode { Point, Bilinear }
+    public enum FilterMode { Bilinear }
 
-    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureWrapMode { Clamp }
 
     public class Texture2D : Object
     {
