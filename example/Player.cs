@@ -15,7 +15,7 @@ public class Player
 {
     static readonly string[] buttons = { "PlayGame", "OpenSettings", "OpenScores", "QuitGame", "BackButton", "ResetTimes", "OnSelectBoardImage", "OnResetImage" };
     readonly List<GameObject> roots = new List<GameObject>();
-    public string sceneName;
+    string sceneName;
     public Transform board;
     public bool quit;
     string nextScene;
