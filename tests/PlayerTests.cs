@@ -63,9 +63,10 @@ public class PlayerTests : IDisposable
     static void Win(Player player)
     {
         int[][] ring = { new[] { 0, 0 }, new[] { 0, 1 }, new[] { 1, 1 }, new[] { 1, 0 } };
-        for (int clicks = 0; clicks < 12 && Hole(player) != null; clicks++)
+        int[] hole;
+        for (int clicks = 0; clicks < 12 && (hole = Hole(player)) != null; clicks++)
         {
-            int[] next = ring[(Array.FindIndex(ring, slot => slot.SequenceEqual(Hole(player))) + 1) % 4];
+            int[] next = ring[(Array.FindIndex(ring, slot => slot.SequenceEqual(hole)) + 1) % 4];
             player.Do($"click {next[0]} {next[1]}");
         }
     }
@@ -206,7 +207,7 @@ public class PlayerTests : IDisposable
     {
         Player player = Start();
         string screen = player.Do("OpenSettings");
-        foreach (string path in new[] { "", File("game.exe", squarePng), File("gone.png", squarePng) + "x", File("notes.txt", squarePng) })
+        foreach (string path in new[] { "", File("game.exe", squarePng), Path.Combine(folder, "gone.png"), File("notes.txt", squarePng) })
             Assert.Equal(screen, Pick(player, path));
         Assert.Equal("", PlayerPrefs.GetString("TexturePath", ""));
     }
@@ -215,8 +216,7 @@ public class PlayerTests : IDisposable
     public void AStoredImageWhoseFileIsGoneCountsAsNoImage()
     {
         Player player = Start();
-        PlayerPrefs.SetString("TexturePath", File("gone.png", squarePng));
-        System.IO.File.Delete(PlayerPrefs.GetString("TexturePath", ""));
+        PlayerPrefs.SetString("TexturePath", Path.Combine(folder, "gone.png"));
         PlayerPrefs.SetInt("BoardSize", 2);
         PlayerPrefs.SetInt("ShowNumbers", 0);
         // The default texture is 300 x 300, so the top right tile starts at (150, 150).
