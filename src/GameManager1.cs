@@ -321,7 +321,11 @@ public class GameManager1 : MonoBehaviour
         {
             byte[] fileData = System.IO.File.ReadAllBytes(filePath);
             Texture2D tex = new Texture2D(2, 2, TextureFormat.RGBA32, false);
-            tex.LoadImage(fileData);
+            // A file that is no image falls back to the default texture, as a missing one does.
+            if (!tex.LoadImage(fileData))
+            {
+                return null;
+            }
 
             // Non-square images are stretched by nearest-pixel sampling into a square of the
             // larger side, so tiles stay square.

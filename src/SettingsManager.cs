@@ -110,6 +110,8 @@ public class SettingsManager : MonoBehaviour
         Texture2D texture = new Texture2D(2, 2);
         texture.LoadImage(fileData);
         gameBoardMaterial.mainTexture = texture;
+        // Undoes the dark colour that OnResetImage sets, so the image shows in its own colours.
+        gameBoardMaterial.color = new Color32(255, 255, 255, 255);
         SpriteRenderer spriteRenderer = Image.GetComponent<SpriteRenderer>();
         // Pixels per unit equal to the larger side makes the preview one unit on its longest edge.
         Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), Mathf.Max(texture.height, texture.width));

@@ -9,6 +9,8 @@ public class Timer : MonoBehaviour
 
     private void Start()
     {
+        // Counts from the scene's start, so it reads zero until StartTimer.
+        startTime = Time.time;
         UpdateTimer();
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using TMPro;
 using UnityEngine;
@@ -168,6 +169,12 @@ public class PlayerTests : IDisposable
         player.Do("click 0 0");
         Thread.Sleep(50);
         Assert.DoesNotContain("00:00:00", player.Do(""));
+        // The engine may start a timer after its board's Start, well after the launch.
+        Timer timer = new GameObject("Timer").AddComponent<Timer>();
+        TextMeshProUGUI text = timer.gameObject.AddComponent<TextMeshProUGUI>();
+        typeof(Timer).GetField("timerText", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(timer, text);
+        timer.gameObject.BroadcastMessage("Start");
+        Assert.Equal("Your Time:\n00:00:00", text.text);
     }
 
     [Fact]
