@@ -225,7 +225,7 @@ public class GameManager1 : MonoBehaviour
 
     void MoveRow(Vector2 tile)
     {
-        int versu = (int)tile.y;
+        int col = (int)tile.y;
         int step;
         if (tile.x < emptyLocation.x)
             step = -1;
@@ -236,14 +236,14 @@ public class GameManager1 : MonoBehaviour
         // ends at the clicked tile.
         for (int i = (int)emptyLocation.x; i != (int)tile.x; i += step)
         {
-            ChangeTiles(i, versu, i + step, versu);
+            ChangeTiles(i, col, i + step, col);
         }
         emptyLocation = tile;
     }
 
     void MoveCol(Vector2 tile)
     {
-        int univer = (int)tile.x;
+        int row = (int)tile.x;
         int step;
         if (tile.y < emptyLocation.y)
             step = -1;
@@ -252,7 +252,7 @@ public class GameManager1 : MonoBehaviour
 
         for (int i = (int)emptyLocation.y; i != (int)tile.y; i += step)
         {
-            ChangeTiles(univer, i, univer, i + step);
+            ChangeTiles(row, i, row, i + step);
         }
         emptyLocation = tile;
     }
@@ -261,10 +261,10 @@ public class GameManager1 : MonoBehaviour
     /// Swaps both the array entries and the positions, so a piece's position always matches its
     /// slot.
     /// </summary>
-    void ChangeTiles(int col, int row, int col2, int row2)
+    void ChangeTiles(int row, int col, int row2, int col2)
     {
-        (boardPieces[col, row], boardPieces[col2, row2]) = (boardPieces[col2, row2], boardPieces[col, row]);
-        (boardPieces[col, row].localPosition, boardPieces[col2, row2].localPosition) = (boardPieces[col2, row2].localPosition, boardPieces[col, row].localPosition);
+        (boardPieces[row, col], boardPieces[row2, col2]) = (boardPieces[row2, col2], boardPieces[row, col]);
+        (boardPieces[row, col].localPosition, boardPieces[row2, col2].localPosition) = (boardPieces[row2, col2].localPosition, boardPieces[row, col].localPosition);
     }
 
     
