@@ -56,13 +56,10 @@ public class GameManager1 : MonoBehaviour
                 // stay equal to row * size + col.
                 piece.name = $"{(row * size) + col}";
 
-                // Use the provided rounding method
-                int pixelX = Mathf.RoundToInt(col * sectionWidth);
-                int pixelY = Mathf.RoundToInt((size - 1 - row) * sectionHeight);
-                int pieceWidth = Mathf.RoundToInt(sectionWidth);
-                int pieceHeight = Mathf.RoundToInt(sectionHeight);
+                int pixelX = col * sectionWidth;
+                int pixelY = (size - 1 - row) * sectionHeight;
 
-                Rect rect = new Rect(pixelX, pixelY, pieceWidth, pieceHeight);
+                Rect rect = new Rect(pixelX, pixelY, sectionWidth, sectionHeight);
                 // Dividing by size makes each sprite span about 2*width local units before
                 // scaling, matching the tile's slot.
                 Sprite sprite = Sprite.Create(currentTexture, rect, new Vector2(0.5f, 0.5f), pixelsPerUnit / size);
@@ -106,8 +103,7 @@ public class GameManager1 : MonoBehaviour
     {
         // Using the larger side means the sprite fits its slot along that side.
         float maxSize = Mathf.Max(sectionWidth, sectionHeight);
-        float pixelsPerUnit = maxSize / (width);
-        return pixelsPerUnit;
+        return maxSize / width;
     }
 
 

@@ -42,8 +42,7 @@ public class Timer : MonoBehaviour
     private void UpdateTimer()
     {
         float currentTime = Time.time - startTime;
-        string formattedTime = FormatTime(currentTime);
-        timerText.text = $"{formattedTime}";
+        timerText.text = FormatTime(currentTime);
     }
 
     private string FormatTime(float timeInSeconds)
