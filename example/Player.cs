@@ -47,7 +47,7 @@ public class Player
     }
 
     // Sets fields by name, private ones too, as the engine's scene loader does.
-    static void Set(object target, params (string name, object value)[] fields)
+    public static void Set(object target, params (string name, object value)[] fields)
     {
         foreach ((string name, object value) in fields)
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);

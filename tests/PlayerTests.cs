@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using TMPro;
 using UnityEngine;
@@ -172,7 +171,7 @@ public class PlayerTests : IDisposable
         // The engine may start a timer after its board's Start, well after the launch.
         Timer timer = new GameObject("Timer").AddComponent<Timer>();
         TextMeshProUGUI text = timer.gameObject.AddComponent<TextMeshProUGUI>();
-        typeof(Timer).GetField("timerText", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(timer, text);
+        Player.Set(timer, ("timerText", text));
         timer.gameObject.BroadcastMessage("Start");
         Assert.Equal("Your Time:\n00:00:00", text.text);
     }
